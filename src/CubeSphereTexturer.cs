@@ -61,7 +61,7 @@ public class CubeSphereTexturer : SphereMeshTexturer
             {
                 case 0:
                     // "Front", top edge
-                    CopyPixels(texture, (2 * cubeSphere.SideTextureResolution) + (5 * Padding), Padding, Padding, ((2 * cubeSphere.SideTextureResolution) + (3 * Padding)), cubeSphere.SideTextureResolution, Padding);
+                    CopyPixels(texture, (2 * cubeSphere.SideTextureResolution) + (5 * Padding), Padding + 1, Padding, ((2 * cubeSphere.SideTextureResolution) + (3 * Padding)), cubeSphere.SideTextureResolution, Padding);
                     // "Front", bottom edge
                     CopyPixels(texture, (2 * cubeSphere.SideTextureResolution) + (5 * Padding), (2 * cubeSphere.SideTextureResolution) + (2 * Padding) - 1, Padding, (cubeSphere.SideTextureResolution + 2 * Padding), cubeSphere.SideTextureResolution, Padding);
                     // "Front" left edge
@@ -71,7 +71,7 @@ public class CubeSphereTexturer : SphereMeshTexturer
                     break;
                 case 1:
                     // "Right", top edge
-                    CopyPixelsRotate(texture, cubeSphere.SideTextureResolution + 1, (cubeSphere.SideTextureResolution + (3 * Padding)), (cubeSphere.SideTextureResolution + (3 * Padding)), (2 * cubeSphere.SideTextureResolution) + (3 * Padding), cubeSphere.SideTextureResolution, Padding, true, false);
+                    CopyPixelsRotate(texture, cubeSphere.SideTextureResolution - 1, (cubeSphere.SideTextureResolution + (3 * Padding)), (cubeSphere.SideTextureResolution + (3 * Padding)), (2 * cubeSphere.SideTextureResolution) + (3 * Padding), cubeSphere.SideTextureResolution, Padding, true, false);
                     // "Right", bottom edge
                     CopyPixelsRotate(texture, (2 * cubeSphere.SideTextureResolution) + (2 * Padding) - 1, Padding, (cubeSphere.SideTextureResolution + (3 * Padding)), (cubeSphere.SideTextureResolution + (2 * Padding)), cubeSphere.SideTextureResolution, Padding, false, true);
                     // "Right", left edge
@@ -189,8 +189,19 @@ public class CubeSphereTexturer : SphereMeshTexturer
         }
     }
 
+    /// <summary>
+    /// Returns the point on the sphere of atlas texel (x, y); a side's first and last texels lie on
+    /// its edges. A texel in a padding strip or just outside the atlas counts to the nearest cell.
+    /// </summary>
     public override Vector3 GetCartesianCoordinate(int index, int x, int y)
     {
-        return Vector3.zero;
+        CubeSphere cubeSphere = sphere as CubeSphere;
+        int cell = cubeSphere.SideTextureResolution + 2 * Padding;
+        int column = System.Math.Min(System.Math.Max(x / cell, 0), 2);
+        int row = System.Math.Min(System.Math.Max(y / cell, 0), 1);
+
+        float a = (x - column * cell - Padding) / (cubeSphere.SideTextureResolution - 1.0f);
+        float b = (y - row * cell - Padding) / (cubeSphere.SideTextureResolution - 1.0f);
+        return cubeSphere.GetSpherePoint((1 - row) * 3 + column, a, b);
     }
 }
