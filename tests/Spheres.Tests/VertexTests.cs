@@ -5,14 +5,21 @@ using Xunit;
 
 public class VertexTests
 {
-    [Fact]
-    public void CornerCopiesShareWritesAndNeighbours()
+    // A cube sphere whose every vertex has mapped its copies and neighbours, as the example does.
+    private static CubeSphere BuildMapped()
     {
         CubeSphere sphere = CubeSphereTests.Build();
         foreach (var v in sphere.Vertices)
         {
             v.MapNeighbours();
         }
+        return sphere;
+    }
+
+    [Fact]
+    public void CornerCopiesShareWritesAndNeighbours()
+    {
+        CubeSphere sphere = BuildMapped();
 
         Vertex corner = sphere.Vertices[0];
         Assert.Equal(2, corner.Identical.Count);
@@ -57,11 +64,7 @@ public class VertexTests
     [Fact]
     public void TypeIsWrittenToTheAlphaOfEveryCopy()
     {
-        CubeSphere sphere = CubeSphereTests.Build();
-        foreach (var v in sphere.Vertices)
-        {
-            v.MapNeighbours();
-        }
+        CubeSphere sphere = BuildMapped();
 
         Vertex corner = sphere.Vertices[0];
         VertexType[] types = { VertexType.Ocean, VertexType.Coast, VertexType.Grass };
