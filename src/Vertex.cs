@@ -110,13 +110,14 @@ public class Vertex
         get { return type; }
         set
         {
-            // The alpha written by SetType uses this vertex's own RGB, so every copy ends up with
-            // the caller's colour channels.
+            // SetType draws Peak's alpha once, for this vertex; every copy then takes this vertex's
+            // colour, so all copies carry the caller's colour channels and the same alpha.
             SetType(this, value);
 
             foreach (var v in identicalVertices)
             {
-                SetType(v, value);
+                v.type = value;
+                v.color = color;
             }
         }
     }

@@ -77,9 +77,13 @@ public class VertexTests
             Assert.All(corner.Identical, copy => Assert.Equal(alphas[i], copy.Color.a));
         }
 
-        corner.Type = VertexType.Peak;
-        Assert.Contains(corner.Color.a, new[] { 0.8f, 1.0f });
-        Assert.All(corner.Identical, copy => Assert.Contains(copy.Color.a, new[] { 0.8f, 1.0f }));
+        // Peak draws its alpha at random; the copies of one point must still agree.
+        for (int i = 0; i < 20; i++)
+        {
+            corner.Type = VertexType.Peak;
+            Assert.Contains(corner.Color.a, new[] { 0.8f, 1.0f });
+            Assert.All(corner.Identical, copy => Assert.Equal(corner.Color.a, copy.Color.a));
+        }
 
         Vertex neighbour = sphere.Vertices[1];
         Assert.True(neighbour.HasNeighbourOfType(VertexType.Peak));
