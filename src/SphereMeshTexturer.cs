@@ -44,12 +44,12 @@ public abstract class SphereMeshTexturer
             for (int w = 0; w < heightMap.width; w++)
             {
                 float sL = heightMap.GetPixel(w - 1, h).r;
-                float sT = heightMap.GetPixel(w + 1, h).r;
-                float sR = heightMap.GetPixel(w, h - 1).r;
-                float sB = heightMap.GetPixel(w, h + 1).r;
+                float sR = heightMap.GetPixel(w + 1, h).r;
+                float sB = heightMap.GetPixel(w, h - 1).r;
+                float sT = heightMap.GetPixel(w, h + 1).r;
 
-                float x = (sL - sT + 1) / 2.0f;
-                float y = (sR - sB + 1) / 2.0f;
+                float x = (sL - sR + 1) / 2.0f;
+                float y = (sB - sT + 1) / 2.0f;
 
                 // The y value is repeated in alpha, so shaders can read it from either channel.
                 normalMap.SetPixel(w, h, new Color(x, y, 1.0f, y));
@@ -73,18 +73,18 @@ public abstract class SphereMeshTexturer
             for (int w = 0; w < heightMap.width; w++)
             {
                 float sL = heightMap.GetPixel(w - 1, h).r;
-                float sT = heightMap.GetPixel(w + 1, h).r;
-                float sR = heightMap.GetPixel(w, h + 1).r;
+                float sR = heightMap.GetPixel(w + 1, h).r;
+                float sT = heightMap.GetPixel(w, h + 1).r;
                 float sB = heightMap.GetPixel(w, h - 1).r;
 
                 Vector3 pL = GetCartesianCoordinate(heightMapIndex, w - 1, h);
-                Vector3 pT = GetCartesianCoordinate(heightMapIndex, w + 1, h);
-                Vector3 pR = GetCartesianCoordinate(heightMapIndex, w, h + 1);
+                Vector3 pR = GetCartesianCoordinate(heightMapIndex, w + 1, h);
+                Vector3 pT = GetCartesianCoordinate(heightMapIndex, w, h + 1);
                 Vector3 pB = GetCartesianCoordinate(heightMapIndex, w, h - 1);
 
                 Vector3 normal = pL.normalized * sL;
-                normal += pT.normalized * sT;
                 normal += pR.normalized * sR;
+                normal += pT.normalized * sT;
                 normal += pB.normalized * sB;
                 normal /= 4.0f;
 
